@@ -36,13 +36,13 @@ namespace KTlExforBD.Tests
             return lc_Puerto;
         }
 
-        private KTlExfor Conectar(string pUsuario = "juan")
+        private KTlExfor Conectar()
         {
             var lc_Servidor = new KTlExfor();
             lc_Servidor.Set_Appserver(g_Servidor, "KTlExforWCF");
             object lc_DataOut;
             string lc_Error;
-            Assert.Equal(0, lc_Servidor.ProgramLogin(new object[] { pUsuario, "clave" }, out lc_DataOut, out lc_Error));
+            Assert.Equal(0, lc_Servidor.ProgramLogin(new object[] { "juan", "clave" }, out lc_DataOut, out lc_Error));
             return lc_Servidor;
         }
 
