@@ -36,10 +36,16 @@ namespace KTlExforBD.Tests
             return lc_Puerto;
         }
 
-        private KTlExfor Conectar()
+        private KTlExfor Crear()
         {
             var lc_Servidor = new KTlExfor();
             lc_Servidor.Set_Appserver(g_Servidor, "KTlExforWCF");
+            return lc_Servidor;
+        }
+
+        private KTlExfor Conectar()
+        {
+            var lc_Servidor = Crear();
             object lc_DataOut;
             string lc_Error;
             Assert.Equal(0, lc_Servidor.ProgramLogin(new object[] { "juan", "clave" }, out lc_DataOut, out lc_Error));
@@ -62,8 +68,7 @@ namespace KTlExforBD.Tests
         [Fact]
         public void ProgramLogin_DevuelveElUsuarioOElErrorDelServidor()
         {
-            var lc_Servidor = new KTlExfor();
-            lc_Servidor.Set_Appserver(g_Servidor, "KTlExforWCF");
+            var lc_Servidor = Crear();
             object lc_DataOut;
             string lc_Error;
             Assert.Equal(0, lc_Servidor.ProgramLogin(new object[] { "juan", "clave" }, out lc_DataOut, out lc_Error));
@@ -172,8 +177,7 @@ namespace KTlExforBD.Tests
         [Fact]
         public void FallaDelServidor_LlegaComoCOMExceptionConSuTexto()
         {
-            var lc_Servidor = new KTlExfor();
-            lc_Servidor.Set_Appserver(g_Servidor, "KTlExforWCF");
+            var lc_Servidor = Crear();
             var lc_Error = Assert.Throws<COMException>(() => lc_Servidor.AS_GetProviderNames());
             Assert.Contains("la sesión no ha ingresado", lc_Error.Message);
         }
