@@ -183,13 +183,20 @@ namespace KTlExforBD.Tests
         }
 
         [Fact]
-        public void ServidorReiniciado_AS_GetRecordsReconectaYAS_GetProviderNamesAvisaInactividad()
+        public void ServidorReiniciado_AS_GetRecordsReconectaYLosDemasAvisanInactividad()
         {
             var lc_Lector = Conectar();
             var lc_Otro = Conectar();
+            var lc_Escritor = Conectar();
+            var lc_Consulta = Conectar();
             Guardar(lc_Lector, "Ana");
             g_Host.Abort();
             g_Host = KTlExforWCF.Servidor.Abrir("net.tcp://" + g_Servidor + "/KTlExforWCF");
+            // Tras el tiempo agotado la actualización y el SQL no se reenvían: el servidor pudo haberlos hecho.
+            Assert.Contains("El tiempo de inactividad ha sido superado", Assert.Throws<COMException>(() => Guardar(lc_Escritor, "Luis")).Message);
+            object lc_DataOut;
+            string lc_StError;
+            Assert.Contains("El tiempo de inactividad ha sido superado", Assert.Throws<COMException>(() => lc_Consulta.EjecutarSQL(new object[] { "SELECT 1" }, out lc_DataOut, out lc_StError)).Message);
             object lc_Params = "";
             int lc_RecsOut;
             Assert.Equal("Ana", Leer(lc_Lector, -1, ref lc_Params, out lc_RecsOut));

@@ -57,12 +57,7 @@ namespace KTlExforBD
             }
             catch (TimeoutException ex){
                 InicializaServer();
-                object ret;
-                ret = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (ret == null)
-                    return DBNull.Value;
-                else
-                    return ret;
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex){
                 throw new COMException(ex.GetType().FullName + ex.Message);
@@ -447,11 +442,7 @@ namespace KTlExforBD
             catch(TimeoutException ex)
             {
                 InicializaServer();
-                object[] lc_Data = (object[])pDataIN;
-                object[] lc_OUT;
-                int ret = com.EjecutarSQL(lc_Data, out lc_OUT, out pStError);
-                pDataOUT = lc_OUT;
-                return ret;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex){
                 throw new COMException(ex.GetType().FullName + "  " + ex.Message);
