@@ -376,8 +376,7 @@ namespace KTlExforBD
             try
             {
                 object[] lc_Data = (object[])pDataIN;
-                int ret = com.GenerarRMT(lc_Data);
-                return ret;
+                return com.GenerarRMT(lc_Data);
             }
             catch(FaultException ex)
             {
